@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Audio;
 
 using System.IO;
@@ -34,14 +33,14 @@ namespace DIGIEVO
         public static void LoadContent(Game game)
         {
             sounds = new Dictionary<string, SoundEffect>();
-            DirectoryInfo fileNames = new DirectoryInfo(game.Content.RootDirectory + "\\Sound");
+            DirectoryInfo fileNames = new DirectoryInfo(Path.Combine(game.Content.RootDirectory, "Sound"));
             FileInfo[] NAMES = fileNames.GetFiles("*", SearchOption.AllDirectories);
 
             List<string> names = new List<string>();
             foreach (FileInfo ASD in NAMES)
             {
                 string fileName = ASD.FullName;
-                string splitFileName = fileName.Substring(ASD.FullName.LastIndexOf("\\Content\\") + 9);
+                string splitFileName = fileName.Substring(ASD.FullName.LastIndexOf(Path.DirectorySeparatorChar + "Content" + Path.DirectorySeparatorChar) + 9);
 
                 names.Add(splitFileName.Replace("\\", "/"));
             }
@@ -68,14 +67,14 @@ namespace DIGIEVO
             }
 
             music = new Dictionary<string, SoundEffect>();
-            fileNames = new DirectoryInfo(game.Content.RootDirectory + "\\Music");
+            fileNames = new DirectoryInfo(Path.Combine(game.Content.RootDirectory, "Music"));
             NAMES = fileNames.GetFiles("*", SearchOption.AllDirectories);
 
             names = new List<string>();
             foreach (FileInfo ASD in NAMES)
             {
                 string fileName = ASD.FullName;
-                string splitFileName = fileName.Substring(ASD.FullName.LastIndexOf("\\Content\\") + 9);
+                string splitFileName = fileName.Substring(ASD.FullName.LastIndexOf(Path.DirectorySeparatorChar + "Content" + Path.DirectorySeparatorChar) + 9);
 
                 names.Add(splitFileName.Replace("\\", "/"));
             }

@@ -4,7 +4,6 @@ using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -115,7 +114,7 @@ namespace DIGIEVO
 
         public static void Connect()
         {
-            client = new Client("gameserver.example", 5848);
+            client = new Client(Environment.GetEnvironmentVariable("GAME_SERVER") ?? "gameserver.example", 5848);
         }
 
         public static void RegisterPassAndCode()
