@@ -307,8 +307,8 @@ namespace DIGIEVO
                       "",
                       "Press X to stop waiting."
                     });
-                    // YesNo input lets the X key reach Cancel, which stops hosting.
-                    Input.inputMode = Input.InputMode.YesNo;
+                    // The vertical menu input set above lets the X key reach Cancel, which stops
+                    // hosting.
                     break;
             }
             if (presentMyCreature)
@@ -759,6 +759,8 @@ namespace DIGIEVO
                     break;
                 case Main.Menus.EvolveKey:
                     creatureRequestStatus = -1;
+                    // Only a "mayevolve" answer to this request allows evolving.
+                    mayEvolve = false;
                     Main.AskCreature(Input.enteredText);
                     CloseMenu();
                     // This blocks the calling thread in 50 ms steps until creatureRequestStatus is

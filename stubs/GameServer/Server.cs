@@ -179,8 +179,10 @@ namespace GameServer
 
             HashSet<string> EvolvedFrom()
             {
-                if (!server.evolvedFrom.TryGetValue(pass, out HashSet<string> codes))
-                    server.evolvedFrom[pass] = codes = new HashSet<string>();
+                // A connection that has no creature yet keeps its list under "".
+                string key = pass ?? "";
+                if (!server.evolvedFrom.TryGetValue(key, out HashSet<string> codes))
+                    server.evolvedFrom[key] = codes = new HashSet<string>();
                 return codes;
             }
 
