@@ -45,6 +45,12 @@ namespace Game.Tests
         public static void StartNew(string name = "TESTER")
         {
             Ensure();
+            if (Main.currentMenu == Main.Menus.Combat)
+            {
+                // A battle that a test left open is left as a player leaves a finished one.
+                Combat.combatFullyOver = true;
+                Combat.Confirm();
+            }
             File.Delete("accessfile");
             Main.StartGame();
             Input.enteredText = name;
