@@ -15,7 +15,9 @@ namespace GameServer
 {
     public class Server
     {
-        const string CODE_LETTERS = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
+        // Capitals and digits, which the game's text entry can type, less I, O, 1 and 0, which
+        // read alike on screen.
+        const string CODE_LETTERS = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";
 
         readonly TcpListener listener;
         // A creature as the game reads it back, kept under its pass (as text), and its CODE's pass.

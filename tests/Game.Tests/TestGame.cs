@@ -189,12 +189,17 @@ namespace Game.Tests
             return this;
         }
 
+        public void Send(string key, byte[] value)
+        {
+            GNIData data = new GNIData(key, 0);
+            data.valueType = GNIDataType.ByteArray;
+            data.valueBytes = value;
+            SendSignal(tcpClient, data);
+        }
+
         public void Upload(Creature c)
         {
-            GNIData data = new GNIData("serialize", 0);
-            data.valueType = GNIDataType.ByteArray;
-            data.valueBytes = c.Serialize();
-            SendSignal(tcpClient, data);
+            Send("serialize", c.Serialize());
         }
 
         /// <summary>
