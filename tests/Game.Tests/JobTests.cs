@@ -137,7 +137,15 @@ namespace Game.Tests
             FightToEnd();
             Assert.Equal(0, Main.creature.EXP);
 
-            Choose(2);
+            AssertCodeUnknown(2);
+        }
+
+        /// <summary>
+        /// A CODE the server never hands out (it has an O and a 1) gets the game's notice.
+        /// </summary>
+        static void AssertCodeUnknown(int mainButton)
+        {
+            Choose(mainButton);
             Input.enteredText = "NOSUCH1";
             Menu.Confirm();
             Assert.Equal(Main.Menus.Main, Main.currentMenu);
@@ -159,6 +167,7 @@ namespace Game.Tests
             Assert.NotEqual(Input.InputMode.Combat, Input.inputMode);
             FightToEnd();
             Assert.Equal(0, Main.creature.EXP);
+            AssertCodeUnknown(3);
         }
 
         [Fact]
@@ -269,6 +278,8 @@ namespace Game.Tests
             Input.enteredText = other.creature.code;
             Menu.Confirm();
             Assert.Equal("VIEW MOVES", Menu.buttonTexts[0].text);
+            Menu.Cancel();
+            AssertCodeUnknown(5);
         }
 
         [Fact]
