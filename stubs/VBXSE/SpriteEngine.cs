@@ -41,6 +41,9 @@ namespace VBXSE
                 textures[Path.GetFileNameWithoutExtension(file)] = Texture2D.FromFile(game.GraphicsDevice, file, DefaultColorProcessors.PremultiplyAlpha);
         }
 
+        /// <summary>
+        /// Nothing here moves by itself: the game moves its sprites.
+        /// </summary>
         public static void Update(GameTime gameTime)
         {
         }
