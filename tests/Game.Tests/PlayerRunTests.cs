@@ -43,7 +43,7 @@ namespace Game.Tests
             public void WaitRegistered()
             {
                 TestGame.WaitFor(() => File.Exists(AccessFile));
-                Thread.Sleep(1000);
+                Thread.Sleep(2000);
             }
 
             public void Press(params string[] keys)

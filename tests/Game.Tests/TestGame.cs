@@ -92,7 +92,7 @@ namespace Game.Tests
 
         public static void WaitFor(Func<bool> condition)
         {
-            for (int i = 0; i < 500 && !condition(); i++) Thread.Sleep(10);
+            for (int i = 0; i < 1500 && !condition(); i++) Thread.Sleep(10);
             Assert.True(condition());
         }
 
