@@ -99,8 +99,7 @@ namespace DIGIEVO
         /// </summary>
         public static void OpenMenu()
         {
-            // Every open starts at the first button in vertical menu input. Hosting overrides this
-            // further down.
+            // Every open starts at the first button in vertical menu input.
             selectedButton = 0;
             Input.inputMode = Input.InputMode.VerticalMenu;
             menuElements = new List<GObject>();
