@@ -122,7 +122,10 @@ namespace DIGIEVO
             {
                 // Stop(true) cuts the old track at once, so two tracks never overlap.
                 if(currentMusic != null)
+                {
                     currentMusic.Stop(true);
+                    currentMusic.Dispose();
+                }
                 
                 currentMusic = music[name].CreateInstance();
                 currentMusic.Volume = 0.7f;

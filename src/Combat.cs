@@ -350,6 +350,8 @@ namespace DIGIEVO
 			// index.
 			if (Combat.selectedAttack == -1) {
 				Combat.OBSend("hostmove", 10);
+			} else if (Combat.yourStoredAttack != -1) {
+				Combat.OBSend("hostmove", Combat.yourStoredAttack);
 			} else {
 				Combat.OBSend("hostmove", Main.creature.moves[Combat.selectedAttack].type);
 			}
@@ -543,6 +545,12 @@ namespace DIGIEVO
 			}
 			if (failed) {
 				Combat.DisplayText("...out of PP!");
+				// A release that fails or is dodged (below) still uses up the stored attack.
+				if (isPlayer && move.type == Combat.yourStoredAttack) {
+					Combat.yourStoredAttack = -1;
+				} else if (!isPlayer && move.type == Combat.enemystoredAttack) {
+					Combat.enemystoredAttack = -1;
+				}
 			} else {
 				var dodged = false;
 				if (Combat.online != 2) {
@@ -584,6 +592,11 @@ namespace DIGIEVO
 					Combat.OBSend("joinmiss", missFlag);
 				}
 				if (dodged) {
+					if (isPlayer && move.type == Combat.yourStoredAttack) {
+						Combat.yourStoredAttack = -1;
+					} else if (!isPlayer && move.type == Combat.enemystoredAttack) {
+						Combat.enemystoredAttack = -1;
+					}
 					Combat.DisplayText("/sfx:dodge");
 					if (move.damageType != DamageType.None) {
 						Combat.DisplayText("But " + target.name + " avoided the attack!");
@@ -714,10 +727,13 @@ namespace DIGIEVO
 							} else {
 								Combat.OBSend("joindisabled", disabledIndex);
 							}
-							var disabledMove = target.moves[disabledIndex];
-							disabledMove.pp = 0;
-							target.moves[disabledIndex] = disabledMove;
-							Combat.DisplayText("" + target.name + "'s " + disabledMove.name + " was disabled!");
+							// A creature that has forgotten every move has nothing to disable.
+							if (target.moves.Count > 0) {
+								var disabledMove = target.moves[disabledIndex];
+								disabledMove.pp = 0;
+								target.moves[disabledIndex] = disabledMove;
+								Combat.DisplayText("" + target.name + "'s " + disabledMove.name + " was disabled!");
+							}
 							break;
 						case 10:
 							// Move 10 adds 1 PP to a random move of the user. Nothing caps it at
@@ -739,9 +755,12 @@ namespace DIGIEVO
 							} else {
 								Combat.OBSend("joinrecover", recoverIndex);
 							}
-							var recoveredMove = user.moves[recoverIndex];
-							recoveredMove.pp++;
-							user.moves[recoverIndex] = recoveredMove;
+							// Likewise it has no move to win PP back for.
+							if (user.moves.Count > 0) {
+								var recoveredMove = user.moves[recoverIndex];
+								recoveredMove.pp++;
+								user.moves[recoverIndex] = recoveredMove;
+							}
 							Combat.DisplayText("" + user.name + " tries to focus!");
 							break;
 						case 11:

@@ -444,9 +444,10 @@ namespace DIGIEVO
         /// </summary>
         public void ApplyTraits()
         {
-            // Any element set before this call is discarded. Afterwards the element is whatever
-            // the traits set, or NORMAL if none does.
-            element = Element.NORMAL; //reset the element
+            // A player's creature takes its element from its traits alone, NORMAL if none sets
+            // one; an enemy keeps the element its type gives it unless a trait sets another.
+            if (!artificial)
+                element = Element.NORMAL; //reset the element
 
             for (int i = 0; i < traits.Count; i++)
             {

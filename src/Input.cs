@@ -177,8 +177,9 @@ namespace DIGIEVO
             }
 
             // Checked after the switch, so if a handler switched into Text this frame, F here no
-            // longer toggles; F is left free for typing names.
-            if (KeyPressed(Keys.F) && inputMode != InputMode.Text) {
+            // longer toggles; F is left free for typing names. The mode is tested first, so a
+            // typed F plays the cursor sound only once.
+            if (inputMode != InputMode.Text && KeyPressed(Keys.F)) {
                 SpriteEngine.ToggleFullscreen();
             }
         }

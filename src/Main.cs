@@ -21,6 +21,8 @@ namespace DIGIEVO
         public static bool breakWait = false;
         public static int accessStatus = -1;
 
+        public const string NO_CONNECTION = "Could not connect to the DIGIEVO system.\n\nDIGIEVO requires an active internet connection.\nIf you are connected to the internet,\nthe DIGIEVO system may be down.";
+
         public enum Menus
         {
             Combat,
@@ -50,7 +52,7 @@ namespace DIGIEVO
             }
             catch
             {
-                Menu.ShowNotification("Could not connect to the DIGIEVO system.\n\nDIGIEVO requires an active internet connection.\nIf you are connected to the internet,\nthe DIGIEVO system may be down.", Menu.NotificationReason.FatalError, false, false);
+                Menu.ShowNotification(NO_CONNECTION, Menu.NotificationReason.FatalError, false, false);
             }
 
             if (connected)
@@ -73,7 +75,8 @@ namespace DIGIEVO
             if (File.Exists("accessfile"))
             {
                 StreamReader sr = new StreamReader("accessfile");
-                string temp = sr.ReadLine();
+                // An empty file reads as no bytes, which the service refuses like any unknown pass.
+                string temp = sr.ReadLine() ?? "";
                 // The access file holds one line of space-separated decimal byte values;
                 // Convert.ToByte throws on anything outside 0 to 255 or not numeric.
                 string[] bytes = temp.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries);
@@ -87,15 +90,16 @@ namespace DIGIEVO
                 // wait below early.
                 accessStatus = -1;
                 client.AskCreature(password);
-                // Blocks this thread until the client's reply sets accessStatus away from -1;
-                // there is no timeout, so a reply that never comes hangs here.
-                while (accessStatus == -1)
+                // Blocks this thread until the client's reply sets accessStatus away from -1, or
+                // for 10 seconds at most, after which the service counts as unreachable.
+                for (int waited = 0; accessStatus == -1 && waited < 200; waited++)
                 {
                     Thread.Sleep(50);
                 }
                 // On success the creature object comes from the client's reply, so the password is
-                // attached only after the wait; any status other than 1 is treated as rejection.
+                // attached only after the wait; a status of 0 is a rejection.
                 if(accessStatus == 1) creature.pass = password;
+                else if (accessStatus == -1) Menu.ShowNotification(NO_CONNECTION, Menu.NotificationReason.FatalError, false, false);
                 else Menu.ShowNotification("Your CREATURE was not recognized by the\nDIGIEVO system.\n\nYour ACCESS FILE may be corrupt. In order to request\na new CREATURE, please delete your ACCESS FILE.", Menu.NotificationReason.FatalError, false, false);
             }
             else
@@ -105,10 +109,11 @@ namespace DIGIEVO
                 creature = new Creature();
                 accessStatus = -1;
                 RegisterPassAndCode();
-                while (accessStatus == -1)
+                for (int waited = 0; accessStatus == -1 && waited < 200; waited++)
                 {
                     Thread.Sleep(50);
                 }
+                if (accessStatus == -1) Menu.ShowNotification(NO_CONNECTION, Menu.NotificationReason.FatalError, false, false);
             }
         }
 

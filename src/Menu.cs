@@ -762,11 +762,10 @@ namespace DIGIEVO
                     mayEvolve = false;
                     Main.AskCreature(Input.enteredText);
                     CloseMenu();
-                    // This blocks the calling thread in 50 ms steps until creatureRequestStatus is
-                    // changed from outside this method. Nothing in this loop changes it, so the
-                    // loop only ends if something else does. The value 1 means the code was found;
-                    // any other value than -1 is treated as not found.
-                    while (creatureRequestStatus == -1)
+                    // This blocks the calling thread in 50 ms steps until the client's reply changes
+                    // creatureRequestStatus, or for 10 seconds at most. The value 1 means the code
+                    // was found and 0 that it was not; -1 means that no answer came.
+                    for (int waited = 0; creatureRequestStatus == -1 && waited < 200; waited++)
                     {
                         System.Threading.Thread.Sleep(50);
                     }
@@ -775,14 +774,14 @@ namespace DIGIEVO
                     else
                     {
                         OpenMenu(Main.Menus.Main);
-                        ShowNotification("No creature with that code exists within the\nDIGIEVO system.");
+                        ShowNotification(creatureRequestStatus == 0 ? "No creature with that code exists within the\nDIGIEVO system." : Main.NO_CONNECTION);
                     }
                     break;
                 case Main.Menus.CustomBattle:
                     creatureRequestStatus = -1;
                     Main.AskCreature(Input.enteredText);
                     CloseMenu();
-                    while (creatureRequestStatus == -1)
+                    for (int waited = 0; creatureRequestStatus == -1 && waited < 200; waited++)
                     {
                         System.Threading.Thread.Sleep(50);
                     }
@@ -796,14 +795,14 @@ namespace DIGIEVO
                     else
                     {
                         OpenMenu(Main.Menus.Main);
-                        ShowNotification("No creature with that code exists within the\nDIGIEVO system.");
+                        ShowNotification(creatureRequestStatus == 0 ? "No creature with that code exists within the\nDIGIEVO system." : Main.NO_CONNECTION);
                     }
                     break;
                 case Main.Menus.AutoBattle:
                     creatureRequestStatus = -1;
                     Main.AskCreature(Input.enteredText);
                     CloseMenu();
-                    while (creatureRequestStatus == -1)
+                    for (int waited = 0; creatureRequestStatus == -1 && waited < 200; waited++)
                     {
                         System.Threading.Thread.Sleep(50);
                     }
@@ -816,7 +815,7 @@ namespace DIGIEVO
                     else
                     {
                         OpenMenu(Main.Menus.Main);
-                        ShowNotification("No creature with that code exists within the\nDIGIEVO system.");
+                        ShowNotification(creatureRequestStatus == 0 ? "No creature with that code exists within the\nDIGIEVO system." : Main.NO_CONNECTION);
                     }
                     break;
                 case Main.Menus.OnlineBattle:

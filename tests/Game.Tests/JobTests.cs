@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DIGIEVO;
@@ -71,6 +72,13 @@ namespace Game.Tests
             Assert.Equal(Menu.NotificationReason.FatalError, Menu.notificationReason);
             Assert.Contains("Could not connect", Menu.notificationGText.text);
             Menu.CancelNotification();
+
+            // A server that takes the connection and never answers is given up on.
+            File.WriteAllText("accessfile", "1 2 3 \n");
+            Assert.True(ReturnsWithoutAnswer(Main.StartGame));
+            Assert.Equal(Menu.NotificationReason.FatalError, Menu.notificationReason);
+            Assert.Contains("Could not connect", Menu.notificationGText.text);
+            Menu.CancelNotification();
         }
 
         [Fact]
@@ -102,6 +110,7 @@ namespace Game.Tests
 
             Assert.Equal(Main.Menus.Combat, Main.currentMenu);
             Assert.Equal("DISABLER", Combat.enemy.name);
+            Assert.Equal(Element.DARK, Combat.enemy.element);
             Assert.Equal(Main.creature.moves.Count, Combat.attackButtons.Count);
             FightToEnd();
             Assert.True(Main.creature.EXP > 0);
@@ -204,6 +213,23 @@ namespace Game.Tests
             joiner.Expect("taketurn");
             Assert.Contains(joiner.seen, d => d.keyString == "OBjoinmove" && d.valueInt == 1);
             Assert.Contains(joiner.seen, d => d.keyString == "OBplayerorder");
+
+            // A charged move that is not in the first slot is told as itself when released.
+            Main.creature.moves = new List<Move> { Move.allMoves[1], Move.allMoves[12] };
+            for (int round = 0; round < 2; round++)
+            {
+                joiner.Send("mymove", 1);
+                WaitFor(() => Combat.preDefinedEnemyMove == 1);
+                while (Combat.backLog.Count > 0) Combat.Confirm();
+                Combat.Confirm();
+                if (round == 0)
+                {
+                    Combat.selectedAttack = 1;
+                    Combat.ConfirmAttack();
+                }
+                Assert.Equal(12, joiner.Expect("OBhostmove").valueInt);
+                joiner.Expect("taketurn");
+            }
         }
 
         [Fact]
@@ -280,6 +306,18 @@ namespace Game.Tests
             Assert.Equal("VIEW MOVES", Menu.buttonTexts[0].text);
             Menu.Cancel();
             AssertCodeUnknown(5);
+
+            // A CODE that gets no answer at all is given up on.
+            Choose(5);
+            Input.enteredText = other.creature.code;
+            Assert.True(ReturnsWithoutAnswer(() =>
+            {
+                Main.client = new Client("127.0.0.1", 5848);
+                Menu.Confirm();
+            }));
+            Assert.Equal(Main.Menus.Main, Main.currentMenu);
+            Assert.Contains("Could not connect", Menu.notificationGText.text);
+            Menu.ConfirmNotification();
         }
 
         [Fact]
@@ -296,6 +334,17 @@ namespace Game.Tests
 
             Restart();
             Assert.Equal("TACKLE", Assert.Single(Main.creature.moves).name);
+
+            // With every move forgotten, a battle goes on with FOCUS alone.
+            Choose(6);
+            Menu.Confirm();
+            Menu.ConfirmNotification();
+            Assert.Empty(Main.creature.moves);
+            Menu.Cancel();
+            Choose(0);
+            Menu.MoveSelection(1);
+            Menu.Confirm();
+            Assert.Contains("FORGET tries to focus!", Combat.backLog);
         }
 
         [Fact]

@@ -12,6 +12,11 @@ namespace Game.Tests
     /// </summary>
     public class RuleTests
     {
+        /// <summary>
+        /// The move and trait tables exist before a test builds its enemy.
+        /// </summary>
+        public RuleTests() { Ensure(); }
+
         static void StartBattle(Creature enemy, params int[] myMoves)
         {
             StartNew();
@@ -80,7 +85,7 @@ namespace Game.Tests
         [Fact]
         public void ChargedMoveWaitsATurnThenStrikes()
         {
-            StartBattle(new Creature(Creature.EnemyType.TrainingDummy), 12);
+            StartBattle(new Creature(Creature.EnemyType.TrainingDummy), 12, 1);
             Combat.enemy.AGI = 0;
             int hp = Combat.enemy.HP;
 
@@ -91,6 +96,13 @@ namespace Game.Tests
 
             Assert.Contains("TESTER uses INFERNO!", NextRound());
             Assert.True(Combat.enemy.HP < hp);
+            Assert.Equal(-1, Combat.yourStoredAttack);
+
+            // A release that is dodged is used up all the same.
+            NextRound();
+            Combat.ConfirmAttack();
+            Combat.enemy.AGI = 100000;
+            Assert.Contains("But DUMMY avoided the attack!", NextRound());
             Assert.Equal(-1, Combat.yourStoredAttack);
         }
 

@@ -3,6 +3,8 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using DIGIEVO;
 using GameServer;
@@ -88,6 +90,30 @@ namespace Game.Tests
         {
             SyncGame();
             Main.StartGame();
+        }
+
+        /// <summary>
+        /// Runs a call while the server on 5848 takes connections and never answers; false if
+        /// the call has not come back in 20 seconds.
+        /// </summary>
+        public static bool ReturnsWithoutAnswer(ThreadStart call)
+        {
+            server.Stop();
+            TcpListener silent = new TcpListener(IPAddress.Loopback, 5848);
+            silent.Start();
+            Client client = Main.client;
+            try
+            {
+                Thread thread = new Thread(call) { IsBackground = true };
+                thread.Start();
+                return thread.Join(20000);
+            }
+            finally
+            {
+                Main.client = client;
+                silent.Stop();
+                server.Start();
+            }
         }
 
         public static void WaitFor(Func<bool> condition)
