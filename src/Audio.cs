@@ -33,14 +33,13 @@ namespace DIGIEVO
         public static void LoadContent(Game game)
         {
             sounds = new Dictionary<string, SoundEffect>();
-            DirectoryInfo fileNames = new DirectoryInfo(Path.Combine(game.Content.RootDirectory, "Sound"));
-            FileInfo[] NAMES = fileNames.GetFiles("*", SearchOption.AllDirectories);
+            DirectoryInfo folder = new DirectoryInfo(Path.Combine(game.Content.RootDirectory, "Sound"));
+            FileInfo[] files = folder.GetFiles("*", SearchOption.AllDirectories);
 
             List<string> names = new List<string>();
-            foreach (FileInfo ASD in NAMES)
+            foreach (FileInfo file in files)
             {
-                string fileName = ASD.FullName;
-                string splitFileName = fileName.Substring(ASD.FullName.LastIndexOf(Path.DirectorySeparatorChar + "Content" + Path.DirectorySeparatorChar) + 9);
+                string splitFileName = file.FullName.Substring(file.FullName.LastIndexOf(Path.DirectorySeparatorChar + "Content" + Path.DirectorySeparatorChar) + 9);
 
                 names.Add(splitFileName.Replace("\\", "/"));
             }
@@ -57,24 +56,23 @@ namespace DIGIEVO
                 // Only .xnb files are loaded; other files in the folder are ignored.
                 if (names[i].EndsWith(".xnb"))
                 {
-                    SoundEffect lTxt = game.Content.Load<SoundEffect>(names[i].Substring(0, names[i].LastIndexOf(".")));
-                    lTxt.Name = localName;
+                    SoundEffect sound = game.Content.Load<SoundEffect>(names[i].Substring(0, names[i].LastIndexOf(".")));
+                    sound.Name = localName;
 
                     // Dictionary.Add throws on a repeated key, so two files with the same name in
                     // different subfolders stop loading.
-                    sounds.Add(localName, lTxt);//add the sound to the 
+                    sounds.Add(localName, sound);
                 }
             }
 
             music = new Dictionary<string, SoundEffect>();
-            fileNames = new DirectoryInfo(Path.Combine(game.Content.RootDirectory, "Music"));
-            NAMES = fileNames.GetFiles("*", SearchOption.AllDirectories);
+            folder = new DirectoryInfo(Path.Combine(game.Content.RootDirectory, "Music"));
+            files = folder.GetFiles("*", SearchOption.AllDirectories);
 
             names = new List<string>();
-            foreach (FileInfo ASD in NAMES)
+            foreach (FileInfo file in files)
             {
-                string fileName = ASD.FullName;
-                string splitFileName = fileName.Substring(ASD.FullName.LastIndexOf(Path.DirectorySeparatorChar + "Content" + Path.DirectorySeparatorChar) + 9);
+                string splitFileName = file.FullName.Substring(file.FullName.LastIndexOf(Path.DirectorySeparatorChar + "Content" + Path.DirectorySeparatorChar) + 9);
 
                 names.Add(splitFileName.Replace("\\", "/"));
             }
@@ -88,10 +86,10 @@ namespace DIGIEVO
 
                 if (names[i].EndsWith(".xnb"))
                 {
-                    SoundEffect lTxt = game.Content.Load<SoundEffect>(names[i].Substring(0, names[i].LastIndexOf(".")));
-                    lTxt.Name = localName;
+                    SoundEffect sound = game.Content.Load<SoundEffect>(names[i].Substring(0, names[i].LastIndexOf(".")));
+                    sound.Name = localName;
 
-                    music.Add(localName, lTxt);//add the sound to the 
+                    music.Add(localName, sound);
                 }
             }
         }
