@@ -163,7 +163,7 @@ namespace DIGIEVO
 					// 180 = 405.
 					top -= 180;
 				}
-				attackButtons.Add(SpriteEngine.CreateMultiSprite(new string[2]
+				attackButtons.Add(SpriteEngine.CreateMultiSprite(new string[]
 				{
 					"AttackButtonPassive",
 					"AttackButtonActive"
@@ -171,11 +171,11 @@ namespace DIGIEVO
 				if (Main.creature.moves[index].pp <= 0) {
 					attackButtons[attackButtons.Count - 1].color = Color.DarkGray;
 				}
-				var label = "" + Main.creature.moves[index].name + " (" + Main.creature.moves[index].pp + "/" + Main.creature.moves[index].maxPP + ")";
+				var label = Main.creature.moves[index].name + " (" + Main.creature.moves[index].pp + "/" + Main.creature.moves[index].maxPP + ")";
 				// This centres the label about 150 px into the button, using roughly 13 px per
 				// character.
-				var labelX = left + 150 - (int) System.Math.Floor(label.Length * 6.5);
-				attackTexts.Add(SpriteEngine.CreateGText(label, labelX, top + 5));
+				var labelX = left + 150 - (int) Math.Floor(label.Length * 6.5);
+				attackTexts.Add(SpriteEngine.CreateGText(label, labelX, top + BUTTON_TEXT_Y));
 			}
 			Combat.UpdateSelectedAttack();
 			var totalPP = 0;
@@ -233,7 +233,6 @@ namespace DIGIEVO
 			for (int index = 0; index < 4; index++) {
 				Combat.displayedLines.Add("");
 			}
-			return;
 		}
 
 		public static void HideAttacks()
@@ -253,23 +252,20 @@ namespace DIGIEVO
 					attackButtons[index].currentImage = 1;
 				}
 			}
-			return;
 		}
 
 		public static void UpdateHP()
 		{
 			// The bar frame is HP as tenths of max, rounded up, so frames hp_0 to hp_10 apply. Any
 			// HP above zero shows at least frame 1.
-			Combat.HPBar1.currentImage = (int) System.Math.Ceiling((double) ((float) Main.creature.HP / (float) Main.creature.GetMaxHP() * 10));
-			Combat.HPBar2.currentImage = (int) System.Math.Ceiling((double) ((float) enemy.HP / (float) enemy.GetMaxHP() * 10));
-			return;
+			Combat.HPBar1.currentImage = (int) Math.Ceiling((float) Main.creature.HP / Main.creature.GetMaxHP() * 10);
+			Combat.HPBar2.currentImage = (int) Math.Ceiling((float) enemy.HP / enemy.GetMaxHP() * 10);
 		}
 
 		public static void UpdateHP(int HP1, int HP2)
 		{
-			Combat.HPBar1.currentImage = (int) System.Math.Ceiling((double) ((float) HP1 / (float) Main.creature.GetMaxHP() * 10));
-			Combat.HPBar2.currentImage = (int) System.Math.Ceiling((double) ((float) HP2 / (float) enemy.GetMaxHP() * 10));
-			return;
+			Combat.HPBar1.currentImage = (int) Math.Ceiling((float) HP1 / Main.creature.GetMaxHP() * 10);
+			Combat.HPBar2.currentImage = (int) Math.Ceiling((float) HP2 / enemy.GetMaxHP() * 10);
 		}
 
 		public static void MoveSelection(int deltaX, int deltaY)
@@ -298,7 +294,6 @@ namespace DIGIEVO
 				Combat.selectedAttack--;
 			}
 			Combat.UpdateSelectedAttack();
-			return;
 		}
 
 		public static void ConfirmAttack()
@@ -317,13 +312,12 @@ namespace DIGIEVO
 					Main.client.SendMyAttack(Main.creature.moves[Combat.selectedAttack].type);
 				}
 			}
-			return;
 		}
 
 		public static int RequireKnownValue(int numberToCheck)
 		{
 			if (numberToCheck == -1) {
-				throw new System.Exception();
+				throw new Exception();
 			}
 			return numberToCheck;
 		}
@@ -431,7 +425,6 @@ namespace DIGIEVO
 			// The predefined results are used up once per round. Leaving them would let stale
 			// values pass RequireKnownValue next turn.
 			PreDefinedCombatResults.Reset();
-			return;
 		}
 
 		public static void EnemyMove()
@@ -457,7 +450,6 @@ namespace DIGIEVO
 					Combat.enemyAttack = Combat.enemystoredAttack;
 				}
 			}
-			return;
 		}
 
 		public static void PerformAttack(Creature user, Creature target, Move move)
@@ -478,10 +470,10 @@ namespace DIGIEVO
 					if ((isPlayer && Combat.yourStoredAttack == -1) || (!isPlayer && Combat.enemystoredAttack == -1)) {
 						break;
 					}
-					Combat.DisplayText("" + user.name + " uses " + move.name + "!");
+					Combat.DisplayText(user.name + " uses " + move.name + "!");
 					break;
 				default:
-					Combat.DisplayText("" + user.name + " uses " + move.name + "!");
+					Combat.DisplayText(user.name + " uses " + move.name + "!");
 					break;
 			}
 			var failed = false;
@@ -557,7 +549,7 @@ namespace DIGIEVO
 					// The dodge chance scales with target AGI over user AGI, so a target twice as
 					// agile doubles the chance. A user AGI of zero divides by zero in float and
 					// gives Infinity or NaN rather than throwing.
-					if (Combat.random.NextDouble() < move.dodgechance * ((float) target.GetAGI() / (float) user.GetAGI())) {
+					if (Combat.random.NextDouble() < move.dodgechance * ((float) target.GetAGI() / user.GetAGI())) {
 						dodged = true;
 					}
 					switch (move.type)
@@ -625,7 +617,7 @@ namespace DIGIEVO
 						// random factor between 1 - variation/2 and 1 + variation/2. Example:
 						// damage 80, multiplier 1.25, ATK 100, variation 0.2 gives 62.5 scaled to
 						// between 56.25 and 68.75.
-						damage = (int) System.Math.Round(move.damage * multiplier * attack * 0.00625 * (1 + move.variation / 2f - Combat.random.NextDouble() * move.variation));
+						damage = (int) Math.Round(move.damage * multiplier * attack * 0.00625 * (1 + move.variation / 2f - Combat.random.NextDouble() * move.variation));
 						float defense = 0;
 						if (move.damageType == DamageType.Physical) {
 							defense = target.GetDEF();
@@ -640,7 +632,7 @@ namespace DIGIEVO
 						// scaling. Example: DEF 45 gives sqrt(3600) * 0.1 = 6. Moves with no
 						// damage type have 0 defense here. A negative result is clamped to zero
 						// just below.
-						damage = (int) System.Math.Round((double) (damage * 1f - (float) System.Math.Sqrt(80 * defense) * 0.1f));
+						damage = (int) Math.Round(damage - (float) Math.Sqrt(80 * defense) * 0.1f);
 						if (damage < 0) {
 							damage = 0;
 						}
@@ -682,7 +674,7 @@ namespace DIGIEVO
 						// same block locally.
 						if ((isPlayer && Combat.enemyBarrier) || (!isPlayer && Combat.playerBarrier)) {
 							damage = 0;
-							Combat.DisplayText("" + target.name + "'s BARRIER blocks the attack!");
+							Combat.DisplayText(target.name + "'s BARRIER blocks the attack!");
 						}
 					}
 					target.HP -= damage;
@@ -692,10 +684,10 @@ namespace DIGIEVO
 					Combat.DisplayText("/updatehp:" + Main.creature.HP + ":" + Combat.enemy.HP);
 					if (damage != 0) {
 						Combat.DisplayText("/sfx:hit");
-						Combat.DisplayText(System.Convert.ToString(damage) + " damage dealt to " + target.name + "!");
+						Combat.DisplayText(Convert.ToString(damage) + " damage dealt to " + target.name + "!");
 					} else if (damage == 0 && (move.damageType == DamageType.Physical || move.damageType == DamageType.Special)) {
 						if (charging) {
-							Combat.DisplayText("" + user.name + " is charging an attack!");
+							Combat.DisplayText(user.name + " is charging an attack!");
 						} else {
 							Combat.DisplayText("No damage was dealt!");
 						}
@@ -705,7 +697,7 @@ namespace DIGIEVO
 						case 8:
 							user.HP = user.GetMaxHP();
 							Combat.DisplayText("/updatehp:" + Main.creature.HP + ":" + Combat.enemy.HP);
-							Combat.DisplayText("" + user.name + " was fully healed!");
+							Combat.DisplayText(user.name + " was fully healed!");
 							break;
 						case 9:
 							// Move 9 sets a random move of the target to 0 PP. It is a value copy,
@@ -732,7 +724,7 @@ namespace DIGIEVO
 								var disabledMove = target.moves[disabledIndex];
 								disabledMove.pp = 0;
 								target.moves[disabledIndex] = disabledMove;
-								Combat.DisplayText("" + target.name + "'s " + disabledMove.name + " was disabled!");
+								Combat.DisplayText(target.name + "'s " + disabledMove.name + " was disabled!");
 							}
 							break;
 						case 10:
@@ -761,7 +753,7 @@ namespace DIGIEVO
 								recoveredMove.pp++;
 								user.moves[recoverIndex] = recoveredMove;
 							}
-							Combat.DisplayText("" + user.name + " tries to focus!");
+							Combat.DisplayText(user.name + " tries to focus!");
 							break;
 						case 11:
 							if (isPlayer) {
@@ -769,7 +761,7 @@ namespace DIGIEVO
 							} else {
 								Combat.enemyBarrier = true;
 							}
-							Combat.DisplayText("" + user.name + " has set up a BARRIER!");
+							Combat.DisplayText(user.name + " has set up a BARRIER!");
 							break;
 						case 12:
 						case 13:
@@ -794,7 +786,6 @@ namespace DIGIEVO
 					}
 				}
 			}
-			return;
 		}
 
 		public static void DisplayText(string text)
@@ -864,37 +855,34 @@ namespace DIGIEVO
 		public static void HandleCommand(string command)
 		{
 			var parts = command.Split(':');
-			var name = parts[0];
-			if (name != null) {
-				switch (name)
-				{
-					case "/updatehp":
-						var hpOne = System.Convert.ToInt32(parts[1]);
-						var hpTwo = System.Convert.ToInt32(parts[2]);
-						if (hpOne < 0) {
-							hpOne = 0;
-						}
-						if (hpTwo < 0) {
-							hpTwo = 0;
-						}
-						Combat.UpdateHP(hpOne, hpTwo);
-						break;
-					case "/combatover":
-						if (parts[1] == "yes") {
-							Combat.creatureTwoSprite.enabled = false;
-						} else {
-							Combat.creatureOneSprite.enabled = false;
-						}
-						Combat.combatFullyOver = true;
-						break;
-						
-					case "/sfx":
-						Audio.PlaySound(parts[1]);
-						break;
-					case "/music":
-						Audio.PlayMusic(parts[1], false);
-						break;
-				}
+			switch (parts[0])
+			{
+				case "/updatehp":
+					var hpOne = Convert.ToInt32(parts[1]);
+					var hpTwo = Convert.ToInt32(parts[2]);
+					if (hpOne < 0) {
+						hpOne = 0;
+					}
+					if (hpTwo < 0) {
+						hpTwo = 0;
+					}
+					Combat.UpdateHP(hpOne, hpTwo);
+					break;
+				case "/combatover":
+					if (parts[1] == "yes") {
+						Combat.creatureTwoSprite.enabled = false;
+					} else {
+						Combat.creatureOneSprite.enabled = false;
+					}
+					Combat.combatFullyOver = true;
+					break;
+					
+				case "/sfx":
+					Audio.PlaySound(parts[1]);
+					break;
+				case "/music":
+					Audio.PlayMusic(parts[1], false);
+					break;
 			}
 			// Commands produce no text, so the next backlog entry is pulled at once. That lets a
 			// run of commands run together.
@@ -913,14 +901,14 @@ namespace DIGIEVO
 				DisplayText("[Battle ended after " + turn + " turns.]");
 				if (friendly == false) {
 					var gained = Main.creature.GainExperience(Combat.enemy.totalEXP);
-					Combat.DisplayText("" + Main.creature.name + " gained " + gained + " EXP!");
+					Combat.DisplayText(Main.creature.name + " gained " + gained + " EXP!");
 				} else {
 					Combat.DisplayText("No experience was gained in this friendly match.");
 				}
 			} else {
 				Combat.DisplayText("/combatover:no");
 				Combat.DisplayText("/music:EVOLUTION LOSS");
-				Combat.DisplayText("" + Main.creature.name + " was defeated!");
+				Combat.DisplayText(Main.creature.name + " was defeated!");
 				Combat.DisplayText("[Battle ended after " + Combat.turn + " turns.]");
 			}
 			Main.SendCreature();
@@ -942,16 +930,16 @@ namespace DIGIEVO
 				Combat.combatText.text += Combat.displayedLines[index] + "\n";
 			}
 			// lettersDisplayed is clamped to the text length above, so Substring stays in range.
-			Combat.combatText.text += Combat.targetCombatText.Substring(0, (int) System.Math.Floor(Combat.lettersDisplayed));
+			Combat.combatText.text += Combat.targetCombatText.Substring(0, (int) Math.Floor(Combat.lettersDisplayed));
 			if (Combat.background1 != null && Combat.background2 != null) {
 				// The fractional pixels carry over in remainder so the scroll speed averages 90
 				// px/s while the sprites move in whole pixels. Each sprite wraps by 1600 (two
 				// widths of 800) once it is fully off to the left.
-				var moveOne = (float) gameTime.ElapsedGameTime.TotalSeconds * 90 + remainder1;
-				var stepOne = (float) System.Math.Floor((double) moveOne);
+				var moveOne = (float) gameTime.ElapsedGameTime.TotalSeconds * BACKGROUND_MOVE_SPEED + remainder1;
+				var stepOne = (float) Math.Floor(moveOne);
 				remainder1 = moveOne - stepOne;
-				var moveTwo = (float) gameTime.ElapsedGameTime.TotalSeconds * 90 + remainder2;
-				var stepTwo = (float) System.Math.Floor((double) moveTwo);
+				var moveTwo = (float) gameTime.ElapsedGameTime.TotalSeconds * BACKGROUND_MOVE_SPEED + remainder2;
+				var stepTwo = (float) Math.Floor(moveTwo);
 				remainder2 = moveTwo - stepTwo;
 				Combat.background1.SetX(Combat.background1.position.X - stepOne);
 				Combat.background2.SetX(Combat.background2.position.X - stepTwo);
@@ -970,7 +958,6 @@ namespace DIGIEVO
 					Combat.keepAliveTimer = 0;
 				}
 			}
-			return;
 		}
 	}
 }
