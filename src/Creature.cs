@@ -793,31 +793,31 @@ namespace DIGIEVO
             convert4 = toFourBytes(totalEXP); bytes.Add(convert4[0]); bytes.Add(convert4[1]); bytes.Add(convert4[2]); bytes.Add(convert4[3]);
 
             //now for the easy part, element!
-            byte temp = 0;
+            byte elementByte = 0;
             // Codes 0 to 5 must stay in step with the element switch in the deserializing
             // constructor.
             switch (element)
             {
                 case Element.NORMAL:
-                    temp = 0;
+                    elementByte = 0;
                     break;
                 case Element.FIRE:
-                    temp = 1;
+                    elementByte = 1;
                     break;
                 case Element.WATER:
-                    temp = 2;
+                    elementByte = 2;
                     break;
                 case Element.GRASS:
-                    temp = 3;
+                    elementByte = 3;
                     break;
                 case Element.LIGHT:
-                    temp = 4;
+                    elementByte = 4;
                     break;
                 case Element.DARK:
-                    temp = 5;
+                    elementByte = 5;
                     break;
             }
-            bytes.Add(temp);
+            bytes.Add(elementByte);
 
             //Finally.. the amount of HP... not used, included for possible future hacking protection?
             convert2 = toTwoBytes(GetMaxHP());

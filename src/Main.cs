@@ -76,10 +76,10 @@ namespace DIGIEVO
             {
                 StreamReader sr = new StreamReader("accessfile");
                 // An empty file reads as no bytes, which the service refuses like any unknown pass.
-                string temp = sr.ReadLine() ?? "";
+                string line = sr.ReadLine() ?? "";
                 // The access file holds one line of space-separated decimal byte values;
                 // Convert.ToByte throws on anything outside 0 to 255 or not numeric.
-                string[] bytes = temp.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries);
+                string[] bytes = line.Split(new string[] { " " }, StringSplitOptions.RemoveEmptyEntries);
                 sr.Close();
                 byte[] password = new byte[bytes.Length];
                 for (int i = 0; i < bytes.Length; i++)

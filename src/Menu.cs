@@ -114,23 +114,23 @@ namespace DIGIEVO
             SpriteEngine.EraseGObject(background2);
 
             //Use the special background if we can evolve.
-            bool bgColor = false;
+            bool evolveBackground = false;
             switch(Main.currentMenu)
             {
                 case Main.Menus.Profile:
-                    bgColor = true;
+                    evolveBackground = true;
                     break;
                 case Main.Menus.Moves:
                 case Main.Menus.Traits:
-                    bgColor = false;
+                    evolveBackground = false;
                     // Moves and Traits use the evolve background only when showing a creature
                     // other than the player's own. Profile always uses it.
                     if (presentedCreature != null)
                         if (presentedCreature.pass != Main.creature.pass)
-                            bgColor = true;
+                            evolveBackground = true;
                     break;
             }
-            if (bgColor)
+            if (evolveBackground)
             {
                 background1 = SpriteEngine.CreateSprite("backgroundEvo", 0, 0);
                 background2 = SpriteEngine.CreateSprite("backgroundEvo", 800, 0);
