@@ -1,6 +1,6 @@
 // Stand-in for the game's server, which is not rebuilt here: a small console program on port
 // 5848 that speaks the same GNI code as the game and keeps every creature in memory only. It
-// answers the keys that src/Client.cs sends, as ../shared/GAME.md lays out.
+// answers the keys that src/Client.cs sends.
 using System;
 using System.Collections.Generic;
 using System.Linq;
