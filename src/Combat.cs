@@ -537,12 +537,7 @@ namespace DIGIEVO
 			}
 			if (failed) {
 				Combat.DisplayText("...out of PP!");
-				// A release that fails or is dodged (below) still uses up the stored attack.
-				if (isPlayer && move.type == Combat.yourStoredAttack) {
-					Combat.yourStoredAttack = -1;
-				} else if (!isPlayer && move.type == Combat.enemystoredAttack) {
-					Combat.enemystoredAttack = -1;
-				}
+				Combat.UseUpRelease(isPlayer, move);
 			} else {
 				var dodged = false;
 				if (Combat.online != 2) {
@@ -584,11 +579,7 @@ namespace DIGIEVO
 					Combat.OBSend("joinmiss", missFlag);
 				}
 				if (dodged) {
-					if (isPlayer && move.type == Combat.yourStoredAttack) {
-						Combat.yourStoredAttack = -1;
-					} else if (!isPlayer && move.type == Combat.enemystoredAttack) {
-						Combat.enemystoredAttack = -1;
-					}
+					Combat.UseUpRelease(isPlayer, move);
 					Combat.DisplayText("/sfx:dodge");
 					if (move.damageType != DamageType.None) {
 						Combat.DisplayText("But " + target.name + " avoided the attack!");
@@ -785,6 +776,18 @@ namespace DIGIEVO
 						Combat.CombatOver(user == Main.creature);
 					}
 				}
+			}
+		}
+
+		/// <summary>
+		/// A release that fails or is dodged still uses up the stored attack of its side.
+		/// </summary>
+		static void UseUpRelease(bool isPlayer, Move move)
+		{
+			if (isPlayer && move.type == Combat.yourStoredAttack) {
+				Combat.yourStoredAttack = -1;
+			} else if (!isPlayer && move.type == Combat.enemystoredAttack) {
+				Combat.enemystoredAttack = -1;
 			}
 		}
 
